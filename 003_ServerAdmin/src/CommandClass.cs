@@ -462,15 +462,14 @@ namespace ServerAdmin
             if (player != null)
             {
                 reason = "";
+                if (immunityCheck(commandSplit[1]))
+                {
+                    immune = findClient(commandSplit[1]);
+                    TellClient(issuer.ClientNum, immune.Name + " is immune to that command.", true);
+                    return;
+                }
                 if (commandSplit.Length > 2)
                 {
-                    if (immunityCheck(commandSplit[1]))
-                    {
-                        immune = findClient(commandSplit[1]);
-                        TellClient(issuer.ClientNum, immune.Name + " is immune to that command.", true);
-                        return;
-                    }
-
                     // Each word is added with a space before it, so the reason starts with a
                     // space: "!kick bob camping" gives " camping".
                     for (i = 2; i < commandSplit.Length; i++)
