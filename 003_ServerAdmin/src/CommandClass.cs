@@ -868,6 +868,7 @@ namespace ServerAdmin
             String reason;
             String message;
             int i;
+            int reasonStart = 2;
 
             time = 0;
             commandSplit = command.Split(charSeperators);
@@ -882,6 +883,7 @@ namespace ServerAdmin
             if (Int32.TryParse(commandSplit[1], out time) && commandSplit.Length > 2)
             {//if [1] was an int, we will use the name from [2]
                 player = findClient(commandSplit[2]);
+                reasonStart = 3;
             }
             else
             {
@@ -906,18 +908,18 @@ namespace ServerAdmin
                 }
 
                 reason = "";
-                // The reason collects every word from the third on, with a space before each, and
+                // The reason collects every word after the name, with a space before each, and
                 // is sent quoted after cleanArgument.
-                if (commandSplit.Length > 2)
+                if (commandSplit.Length > reasonStart)
                 {
-                    for (i = 2; i < commandSplit.Length; i++)
+                    for (i = reasonStart; i < commandSplit.Length; i++)
                     {
                         reason = reason + " " + commandSplit[i];
                     }
 
                     ServerCommand("tempbanclient " + player.ClientNum + " \"" + cleanArgument(reason) + "\"");
                 }
-                else if (commandSplit.Length <= 2)
+                else if (commandSplit.Length <= reasonStart)
                 {
                     ServerCommand("tempbanclient " + player.ClientNum + " \"See You...\"");
                 }
