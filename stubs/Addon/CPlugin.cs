@@ -80,7 +80,7 @@ namespace Addon
 
         static bool IsSection(string line, string section)
         {
-            return line.Trim().Equals("[" + section + "]", StringComparison.OrdinalIgnoreCase);
+            return line.Trim() == "[" + section + "]";
         }
 
         // Index of the line holding Key inside [Section], or -1.
@@ -92,7 +92,7 @@ namespace Addon
                 string line = lines[i].Trim();
                 if (line.StartsWith("["))
                     inSection = IsSection(line, section);
-                else if (inSection && line.Contains("=") && line.Substring(0, line.IndexOf('=')).Trim().Equals(key, StringComparison.OrdinalIgnoreCase))
+                else if (inSection && line.Contains("=") && line.Substring(0, line.IndexOf('=')).Trim() == key)
                     return i;
             }
             return -1;
