@@ -42,13 +42,12 @@ namespace Server
 
         public void Run(string line)
         {
-            string[] words = line.Split(new char[] { ' ' }, 3);
+            string[] words = line.Split(' ');
             int number;
-            if (words[0] == "connect" && words.Length == 3 && words[2].LastIndexOf(' ') > 0
-                && int.TryParse(words[2].Substring(words[2].LastIndexOf(' ') + 1), out number))
-                Connect(words[1], words[2].Substring(0, words[2].LastIndexOf(' ')), number);
-            else if (words[0] == "say" && words.Length == 3 && int.TryParse(words[1], out number))
-                Say(number, words[2]);
+            if (words[0] == "connect" && words.Length > 3 && int.TryParse(words[words.Length - 1], out number))
+                Connect(words[1], string.Join(" ", words, 2, words.Length - 3), number);
+            else if (words[0] == "say" && words.Length > 2 && int.TryParse(words[1], out number))
+                Say(number, string.Join(" ", words, 2, words.Length - 2));
             else if (line.Trim() != "")
                 Console.WriteLine("usage: connect XUID NAME PING | say NUM MESSAGE");
         }
