@@ -82,18 +82,22 @@ namespace Tests
             s.Run("say 0 !addword Noob fool", "say 1 noob");
             s.Has("tell 0: Word(s) Added!", "Bad language ^7Warning number:^1 2");
             Assert.Equal(new[] { "idiot", "noob", "fool" }, File.ReadAllLines(Folder + "badwords"));
+            s = new Scenario(Plugin).Run(Scenario.Bob, "say 0 !addword Noob");
+            s.Has("print: Could not read file, Language filter disabled", "tell 0: Word(s) Added!");
+            Assert.Equal(new[] { "noob" }, File.ReadAllLines(Folder + "badwords"));
         }
 
         [Fact]
         public void PermissionsLimitCommandsUntilPlayerIsAdded()
         {
-            Scenario s = new Scenario(Plugin, "server.ini", Permissions + "User_commands=!XUID\n");
+            Scenario s = new Scenario(Plugin, "server.ini", Permissions + "User_commands=!XUID\nUser_xuids=222\n");
             s.Run(Scenario.Bob, Scenario.Alice, "say 1 !kick bob", "say 1 !xuid");
             s.Has("tell 1: ^2You don't have permission to use that", "tell 1: ^2XUID: ^1222");
             Assert.DoesNotContain("dropclient", s.Output);
             s.Run("say 0 !add Admin alice", "say 1 !kick bob");
             s.Has("command: dropclient 0");
             Assert.Contains("Admin_xuids=111,222", File.ReadAllLines("server.ini"));
+            Assert.Contains("User_xuids=", File.ReadAllLines("server.ini"));
         }
 
         [Fact]

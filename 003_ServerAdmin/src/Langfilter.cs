@@ -13,7 +13,7 @@ namespace ServerAdmin
 {
     class Langfilter : CPlugin
     {
-        List<String> wordList;
+        List<String> wordList = new List<String>();
         bool useLangFilter;
 
         public Langfilter()

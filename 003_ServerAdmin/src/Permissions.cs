@@ -148,7 +148,10 @@ namespace ServerAdmin
         {
             // Rebuilt by inverting userGroup: for {x1:Admin, x2:Admin, x3:User} the result is
             // Admin "x1,x2" and User "x3".
-            userGroupDb.Clear();//empty the userGroupDB as we will rewrite all values later
+            foreach (String group in new List<String>(userGroupDb.Keys))
+            {
+                userGroupDb[group] = "";//empty every group, so one left with no users is written empty
+            }
             String groupUser;
             foreach (KeyValuePair<String, String> user in userGroup)//for each user in the userGroup
             {

@@ -3,12 +3,13 @@
  * each warning and reports when a player has reached the kick threshold. warnPlayer raises the
  * count and stamps an expiry time, unWarnPlayer lowers it, and a one-minute timer resets counts
  * whose expiry has passed. The three dictionaries are keyed by XUID and are shared by the public
- * calls and the timer callback. The threshold and the abbreviation table are loaded once, by the
- * constructor.
+ * calls and the timer callback, which take turns on this instance. The threshold and the
+ * abbreviation table are loaded once, by the constructor.
  */
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 
 using Addon;
 
@@ -53,6 +54,7 @@ namespace ServerAdmin
             readFile();
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void addClient(ServerClient client)
         {
             // A count of 0 is only added when the XUID is absent, so an existing count is kept.
@@ -66,6 +68,7 @@ namespace ServerAdmin
         /// Returns true only when this warning reaches kickWarnings; the method itself only
         /// announces the kick and resets the count, leaving the kick to the caller.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public bool warnPlayer(ServerClient target, String reason)
         {
             int warnings = 0;
@@ -119,6 +122,7 @@ namespace ServerAdmin
             return false;//weve issued a warning and considered kicking - however we havent kicked. 
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public bool unWarnPlayer(ServerClient target, String reason)
         {
             int warnings = 0;
@@ -135,6 +139,7 @@ namespace ServerAdmin
             return false;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public int getWarnings(ServerClient client)
         {
             // Players never seen give 0, the same as a cleared count.
@@ -201,6 +206,7 @@ namespace ServerAdmin
             }
             return reason;
         }
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void checkWarningReset(Object source, System.Timers.ElapsedEventArgs e)
         {
 
