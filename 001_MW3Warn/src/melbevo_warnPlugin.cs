@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 
 using Addon;
@@ -172,7 +173,8 @@ namespace MW3_Warn
 				if (client.XUID != "")
 				{
 					int w = 0;
-					if (warnings.ContainsKey(client.XUID)) w = warnings[client.XUID];
+					lock (this) // AddWarning is synchronized on this instance
+						if (warnings.ContainsKey(client.XUID)) w = warnings[client.XUID];
 					this.TellClient(admin_cast.ClientNum, "Num: " + client.ClientNum + "; Name: " + client.Name + "; Warnings: ^1" + w + "^7; XUID: " + client.XUID, true);
 					Thread.Sleep(4000);
 				}
@@ -198,6 +200,7 @@ namespace MW3_Warn
 			return null;
 		}
 
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		void AddWarning(ServerClient client, string reason = "warn")
 		{
 			int w;

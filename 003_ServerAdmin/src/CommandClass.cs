@@ -625,8 +625,8 @@ namespace ServerAdmin
 
         /// <summary>
         /// With no argument, prints every player from a separate thread. Otherwise it prints name,
-        /// client number, XUID and warning count for each client whose lowercased name contains the
-        /// assembled argument.
+        /// client number, XUID and warning count for each client whose name contains the assembled
+        /// argument, ignoring case.
         /// </summary>
         void playerInfo(String Message, ServerClient issuer)
         {
@@ -641,12 +641,11 @@ namespace ServerAdmin
             messageSplit = Message.Split(charSeperators);
 
             playerName="";
-            // Words after the command are joined with no separator between the first and second; a
-            // space is added only after the second and later words.
+            // Words after the command are joined with a space between each two.
             for (i = 1; i < messageSplit.Length; i++)
             {
-                playerName += messageSplit[i];
                 if (i > 1) playerName += " ";
+                playerName += messageSplit[i];
             }
 
             if (messageSplit.Length == 1)
@@ -660,9 +659,8 @@ namespace ServerAdmin
 
             foreach (ServerClient client in Clients)
             {
-                // Only the client name is lowercased here; playerName is compared as typed, and an
-                // empty playerName matches every client.
-                if (client.Name.ToLower().Contains(playerName) || playerName == "")
+                // Both names are lowercased, and an empty playerName matches every client.
+                if (client.Name.ToLower().Contains(playerName.ToLower()) || playerName == "")
                 {
                     if (client.Name != "")
                     {

@@ -24,8 +24,8 @@ namespace ServerAdmin
         }
 
         /// <summary>
-        /// The first word of each line becomes the key and the remaining words the name; when there
-        /// are two or more name words, a space follows each one. A missing file or a duplicate key
+        /// The first word of each line becomes the key and the remaining words, joined by single
+        /// spaces, the name. A missing file or a duplicate key
         /// throws, which the catch reports, and entries read before the failure stay loaded.
         /// </summary>
         private bool readFile()
@@ -45,7 +45,7 @@ namespace ServerAdmin
                         for (var i = 1; i < sentence.Length; i++)
                         {
                             name += sentence[i];
-                            if (sentence.Length > 2) name += " ";
+                            if (i < sentence.Length - 1) name += " ";
                         }
                         Immunes.Add(sentence[0], name);
                     }

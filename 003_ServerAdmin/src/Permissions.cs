@@ -42,8 +42,12 @@ namespace ServerAdmin
         public void setGroup(ServerClient issuer, String newGroup, ServerClient client)
         {
             String currGroup = getUserGroup(client.XUID);
-            // Compares the lower-cased current group with newGroup as it is given.
-            if (currGroup.ToLower().Equals(newGroup))
+            // newGroup takes the case of the configured group it names, so "admin" stores "Admin".
+            foreach (String group in groupCommands.Keys)
+            {
+                if (group.ToLower().Equals(newGroup.ToLower())) newGroup = group;
+            }
+            if (currGroup.ToLower().Equals(newGroup.ToLower()))
             {
                 TellClient(issuer.ClientNum, "That user is already in that group", true);
                 return;
