@@ -85,7 +85,7 @@ namespace ServerAdmin
                 string line;
                 foreach (KeyValuePair<string, string> pair in Immunes)
                 {
-                    line = pair.Key.ToString() + " " + pair.Value;
+                    line = pair.Key + " " + pair.Value;
                     file.WriteLine(line);
                 }
                 file.Close();
