@@ -4,7 +4,7 @@
  * word and runs it through the alias table. It checks permission on lines typed with '!' and then
  * switches on the word. Any line that matches no command goes to the language filter, unless the
  * speaker is immune. Most handlers split the message again on single spaces, find the target by
- * partial name with findClient, check immunity and then send a console command. The six helper
+ * partial name with findClient, check immunity and then send a console command. The five helper
  * objects are built together in the constructor and rebuilt together by !rel, so they always come
  * from the same load.
  */
@@ -781,7 +781,7 @@ namespace ServerAdmin
         /// <summary>
         /// Public so code outside this class can pass a client to warner.addClient.
         /// </summary>
-        public void clearWarning(ServerClient client)
+        public void addClient(ServerClient client)
         {
             warner.addClient(client);
         }
@@ -963,15 +963,15 @@ namespace ServerAdmin
         /// </summary>
         void maxPing()
         {
-            int lowestPing = 0;
+            int highestPing = 0;
             ServerClient max = null;
 
             foreach (ServerClient client in GetClients())
             {
-                if (client.Ping > lowestPing && client.Name != "")
+                if (client.Ping > highestPing && client.Name != "")
                 {
                     max = client;
-                    lowestPing = client.Ping;
+                    highestPing = client.Ping;
                 }
             }
 

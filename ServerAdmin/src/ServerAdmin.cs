@@ -25,7 +25,7 @@ namespace ServerAdmin
             connectMessage = connectMessage.Replace("<playername>", Client.Name);
             connectMessage = connectMessage.Replace("<rank>", commander.getRankFromPlayername(Client.Name));
             ServerSay(connectMessage, true);
-            commander.clearWarning(Client);
+            commander.addClient(Client);
         }
 
         public override ChatType OnSay(String Message, ServerClient Client)
